@@ -107,8 +107,20 @@ public class ServerJoin : MonoBehaviour {
 		}
 	}
 
+	// joins the first server of the last received list that has open spots and no password
 	public void QuickJoin(){
+		if (hostList == null) {
+			return;
+		}
 
+		foreach (HostData data in hostList) {
+			if (data.comment != "Full" && (data.playerLimit - data.connectedPlayers) > 0 && !data.passwordProtected) {
+				DontDestroyOnLoad (GameObject.Find ("GameData"));
+				Application.LoadLevel ("Lobby");
+				Network.Connect (data);
+				return;
+			}
+		}
 	}
 
 

@@ -17,7 +17,7 @@ namespace MySuper
 		/// Fisher-Yates shuffle in place. The type parameter is named Spawnpoint but can be any
 		/// type.
 		/// </summary>
-		public static void Shuffle<Spawnpoint>(IList<Spawnpoint> list) {  
+		public static void Shuffle<Spawnpoint>(this IList<Spawnpoint> list) {  
 			int n = list.Count;  
 			while (n > 1) {
 				// Range(0, n) returns 0..n-1 for ints, so k can be any index up to the current
