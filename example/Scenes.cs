@@ -73,8 +73,67 @@ public static class Scenes
 		join.passwordText = Label("Password", password.transform, "");
 		m.AddResource("Messages/ServerPasswordMessage", password);
 
+		GameObject bullet = Obj("Bullet");
+		bullet.AddComponent<Bullet>();
+		bullet.AddComponent<NetworkView>();
+		bullet.AddComponent<SpriteRenderer>();
+		bullet.AddComponent<Rigidbody2D>();
+		bullet.AddComponent<Collider2D>();
+		bullet.AddComponent<AudioSource>();
+		Machine.MakePrefab(bullet);
 		Machine.MakePrefab(Fighter("Player", false));
 		Machine.MakePrefab(Fighter("MenuPlayer", true));
+
+		Level level = Level("Level", 8);
+		Transform flags = Obj("Flags", level.transform).transform;
+		level.flags = new Flag[2];
+		for (int team = 1; team <= 2; team++)
+		{
+			GameObject flag = Obj("Flag" + team, new Vector3(team == 1 ? -7 : 7, 0), flags);
+			level.flags[team - 1] = flag.AddComponent<Flag>();
+			level.flags[team - 1].teamId = team;
+			flag.AddComponent<NetworkView>();
+			flag.AddComponent<SpriteRenderer>();
+			flag.AddComponent<Collider2D>();
+		}
+		Machine.MakePrefab(level.gameObject);
+
+		for (int team = 1; team <= 2; team++)
+		{
+			GameObject score = Label("TeamScore" + team, null, "00").gameObject;
+			Obj("Image", score.transform, true).AddComponent<Image>();
+			Machine.MakePrefab(score);
+		}
+		Machine.MakePrefab(Label("Timer", null, "").gameObject);
+		Machine.MakePrefab(Label("HEAD", Obj("ScoreList", null, true).transform, "").transform.parent.gameObject);
+
+		GameObject row = Obj("ScoreListPlayer", null, true);
+		ScoreListPlayer list = row.AddComponent<ScoreListPlayer>();
+		row.AddComponent<Image>();
+		list.position = Label("Position", row.transform, "");
+		list.score = Label("Score", row.transform, "");
+		list.kills = Label("Kills", row.transform, "");
+		list.deaths = Label("Deaths", row.transform, "");
+		list.suicides = Label("Suicides", row.transform, "");
+		Machine.MakePrefab(row);
+
+		GameObject icon = Obj("PlayerIcon", null, true);
+		PlayerIcon p = icon.AddComponent<PlayerIcon>();
+		p.playerColor = Obj("PlayerColor", icon.transform, true).AddComponent<Image>();
+		p.teamColor = Obj("TeamColor", icon.transform, true).AddComponent<Image>();
+		p.scoreText = Label("Score", icon.transform, "S0 K0 D0");
+		for (int i = 0; i < 5; i++) p.bulletImages[i] = Obj("Bullet" + (i + 1), icon.transform, true).AddComponent<Image>();
+		Machine.MakePrefab(icon);
+
+		GameObject message = Obj("KillMessage", null, true);
+		KillMessage km = message.AddComponent<KillMessage>();
+		km.killer = Label("Killer", message.transform, "");
+		km.text = Label("Text", message.transform, "killed");
+		km.killed = Label("Killed", message.transform, "");
+		GameObject messages = Obj("Messages", null, true);
+		messages.AddComponent<KillMessages>().prefab = Machine.MakePrefab(message);
+		messages.AddComponent<NetworkView>();
+		Machine.MakePrefab(messages);
 	}
 
 	/// <summary>The player prefab, and in the lobby its menu form (PlayerMenu instead of Player, no shooting).</summary>
@@ -93,6 +152,7 @@ public static class Scenes
 		body.AddComponent<Collider2D>();
 		Obj("Pointer", new Vector3(0, 0.3f), body.transform);
 		Obj("TeamColor", go.transform).AddComponent<SpriteRenderer>();
+		aim.bullet = Prefab("Bullet");
 		aim.empty = new AudioClip { name = "empty" };
 		aim.shoot = new AudioClip { name = "shoot" };
 		if (menu)
@@ -105,6 +165,7 @@ public static class Scenes
 		else
 		{
 			Player p = go.AddComponent<Player>();
+			p.bullet = aim.bullet;
 			p.playerMovement = movement;
 			p.playerAim = aim;
 		}
@@ -185,5 +246,30 @@ public static class Scenes
 	static void Game()
 	{
 		MainCamera();
+		GameObject logic = Obj("Logic");
+		logic.AddComponent<NetworkView>();
+		logic.AddComponent<GameController>();
+		logic.AddComponent<PlayerController>().player = Prefab("Player");
+		logic.GetComponent<PlayerController>().playerIcon = Prefab("PlayerIcon");
+		logic.GetComponent<PlayerController>().scoreListPlayer = Prefab("ScoreListPlayer");
+		logic.AddComponent<LevelController>().levels = new[] { Prefab("Level") };
+		HudController hud = logic.AddComponent<HudController>();
+		hud.scoreTeam_prefab = new[] { Prefab("TeamScore1"), Prefab("TeamScore2") };
+		hud.timer_prefab = Prefab("Timer");
+		hud.scorelist_prefab = Prefab("ScoreList");
+		hud.scorelistplayer_prefab = Prefab("ScoreListPlayer");
+		hud.playerIcon_prefab = Prefab("PlayerIcon");
+		hud.messages_prefab = Prefab("Messages");
+		logic.AddComponent<ServerLogic>();
+		hud.hud = Obj("Hud", null, true);
+		hud.eventsystem = Obj("EventSystem").AddComponent<EventSystem>();
+		hud.eventsystem.enabled = false;
+		foreach (string group in new[] { "Buttons", "ButtonsServer", "ButtonsClient" })
+		{
+			GameObject buttons = Obj(group, null, true);
+			if (group != "ButtonsClient") Label("Restart", buttons.transform, "Restart");
+			Label("Menu", buttons.transform, "Menu");
+			buttons.SetActive(false);
+		}
 	}
 }

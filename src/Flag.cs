@@ -12,9 +12,9 @@ public class Flag : MonoBehaviour {
 		basePosition = transform.position;
 		
 		if(teamId == 1) {
-			gameObject.GetComponent<SpriteRenderer>().color = GameObject.Find("Logic").GetComponent<GameController>().GetTeamColor(teamId);
+			gameObject.GetComponent<SpriteRenderer>().color = GameObject.Find("Theme").GetComponent<Themes>().GetTeamColor(teamId);
 		} else if(teamId == 2) {
-			gameObject.GetComponent<SpriteRenderer>().color = GameObject.Find("Logic").GetComponent<GameController>().GetTeamColor(teamId);
+			gameObject.GetComponent<SpriteRenderer>().color = GameObject.Find("Theme").GetComponent<Themes>().GetTeamColor(teamId);
 		}
 	}
 

@@ -112,7 +112,7 @@ public class PlayerAim : MonoBehaviour {
 	// rotate the pointer with the left stick on a controller or towards the mouse pos on a pc
 	void RotatePointer() {
 		// controller
-		if (controllerId != 0 && Input.GetAxis("Controls_" + controllerId +"_HorizontalAim") != 0f && Input.GetAxis("Controls_" + controllerId +"_VerticalAim") != 0f){
+		if (controllerId != 0 && (Input.GetAxis("Controls_" + controllerId +"_HorizontalAim") != 0f || Input.GetAxis("Controls_" + controllerId +"_VerticalAim") != 0f)){
 			// get angle axis
 			pointerDirection = new Vector2(Input.GetAxis("Controls_" + controllerId +"_HorizontalAim"), Input.GetAxis("Controls_" + controllerId +"_VerticalAim"));
 			// The angle is measured from up, anticlockwise, in whole degrees: a stick at (1,0)
