@@ -147,9 +147,9 @@ public class HudController : MonoBehaviour {
 
     [RPC]
     private void UpdatePlayerScores(int playerId, string str, int s){
-        // An empty text or a score of -1 means there is nothing to show, and the icons are left as
-        // they are.
-        if(str==string.Empty || s==-1){
+        // An empty text means there is nothing to show (a client has no scores), and the icons are
+        // left as they are; -1 is a real score after a suicide.
+        if(str==string.Empty){
             return;
         }
 

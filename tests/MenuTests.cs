@@ -44,18 +44,15 @@ public class ThemeTests : Play
 	}
 
 	[Fact]
-	public void EditedThemeFileShowsTheThemeItsShowElementNames()
+	public void EditedThemeFileShowsTheThemeItsShowElementNamesOnCameraPlayersIconsAndFlags()
 	{
-		string path = Path.Combine(Application.dataPath, "themes.xml");
-		ToMenu();
-		string xml = File.ReadAllText(path);
-		string second = xml.Substring(xml.IndexOf("<theme ")).Replace("id=\"1\"", "id=\"2\"").Replace("#F2D6A0", "#102030")
-			.Replace("#FF542C", "#AA0000").Replace("</themes>", "");
-		File.WriteAllText(path, xml.Replace("</themes>", second + "</themes>").Replace("theme=\"1\"", "theme=\"2\""));
-		var fresh = new Host(log);
-		fresh.Run("wait 0.1\nclick Splash LoadMenu\nwait 0.1");
+		WriteTheme("#102030", "#123456", "#ABCDEF");
+		LocalMatch(modeSteps: 2, players: 2);
 		Assert.Equal("#102030", Camera.main.backgroundColor.ToString());
-		Assert.Equal("#AA0000", Get<Themes>("Theme").GetTeamColor(1).ToString());
+		Assert.Equal("#123456", Get<SpriteRenderer>("Level(Clone)/Flags/Flag2").color.ToString());
+		Assert.Equal("#ABCDEF", PlayerOf(1).transform.Find("Body").GetComponent<SpriteRenderer>().color.ToString());
+		Assert.Equal("#ABCDEF", Icon(2).playerColor.color.ToString());
+		Assert.Equal("Navy", Get<Themes>("Theme").GetTeamName(2));
 	}
 
 	[Fact]
