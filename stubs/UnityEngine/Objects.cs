@@ -78,7 +78,7 @@ namespace UnityEngine
 			bool engine = src.GetType().Assembly == typeof(Object).Assembly;
 			for (Type t = src.GetType(); t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsNotSerialized && (engine || f.IsPublic) && !f.IsInitOnly)
+					if (!f.IsDefined(typeof(NonSerializedAttribute)) && (engine || f.IsPublic) && !f.IsInitOnly)
 						f.SetValue(dst, MapValue(f.GetValue(src), map));
 		}
 
