@@ -64,7 +64,7 @@ public class Host
 			}
 		}
 		catch (HostError e) { output.WriteLine(e.Message); }
-		catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException) { output.WriteLine("bad command: " + line.Trim()); }
+		catch (Exception e) { output.WriteLine("bad command: " + line.Trim() + " (" + e.Message + ")"); }
 		Machine.Current = current;
 		foreach (Machine m in Machine.All)
 			if (m.quit && stopped.Add(m)) output.WriteLine(m.Name + ": quit");
