@@ -122,8 +122,8 @@ public class Host
 	/// <summary>Both sides of a collision hear of it; each is told of the other collider's rigidbody object.</summary>
 	static void Collide(GameObject a, GameObject b)
 	{
-		Tell(a, "OnCollisionEnter2D", new Collision2D { gameObject = Body(b), collider = b.GetComponent<Collider2D>() });
-		Tell(b, "OnCollisionEnter2D", new Collision2D { gameObject = Body(a), collider = a.GetComponent<Collider2D>() });
+		Tell(a, "OnCollisionEnter2D", new Collision2D { gameObject = Body(b) });
+		Tell(b, "OnCollisionEnter2D", new Collision2D { gameObject = Body(a) });
 	}
 
 	static GameObject Body(GameObject g)

@@ -24,7 +24,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float deltaTime => Machine.Current.deltaTime;
-		public static float time => (float)Machine.Current.time;
 	}
 
 	public static class Screen
@@ -102,7 +101,6 @@ namespace UnityEngine
 	public class Collision2D
 	{
 		public GameObject gameObject;
-		public Collider2D collider;
 	}
 
 	public class Animator : Behaviour
