@@ -35,15 +35,15 @@ public class MultiplayerLobby : MonoBehaviour {
 		
 		gameInfo = GameObject.Find("GameData").GetComponent<GameInfo>();
 		
+		colorsTeam1 = MySuper.MySuperClass.GenerateRandom(colorsTeam1, 4);
+		colorsTeam2 = MySuper.MySuperClass.GenerateRandom(colorsTeam2, 4);
+		
 		if(Network.isClient) {
 			buttonStartGame.SetActive(false);
 			buttonExitServer.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, -60f);
 		} else if(Network.isServer) {
             SetupServer();
 		}
-		
-		colorsTeam1 = MySuper.MySuperClass.GenerateRandom(colorsTeam1, 4);
-		colorsTeam2 = MySuper.MySuperClass.GenerateRandom(colorsTeam2, 4);
 		
 	}
 	
@@ -90,6 +90,13 @@ public class MultiplayerLobby : MonoBehaviour {
 
             foreach(PlayerInfo pi in players) {
                 pi.Reset();
+                if(pi.playerColor < 4) {
+                    colorsTeam1.Remove(pi.playerColor);
+                    colorsTeam1.Insert(playersRed++, pi.playerColor);
+                } else {
+                    colorsTeam2.Remove(pi.playerColor - 4);
+                    colorsTeam2.Insert(playersBlue++, pi.playerColor - 4);
+                }
                 if(pi.networkPlayer.ToString() != "0") {
                     GetComponent<NetworkView>().RPC("SpawnPlayer", pi.networkPlayer, pi.playerId, pi.teamId, pi.controllerId, pi.playerColor);
                 } else {
@@ -135,7 +142,7 @@ public class MultiplayerLobby : MonoBehaviour {
 		int colID = 0;
 		
 		if(gameInfo.TeamMode()) {
-			if(playersRed == playersBlue) {
+			if(playersRed <= playersBlue) {
 				colID = colorsTeam1[playersRed];
 				playersRed++;
 				teamID = 1;
@@ -145,7 +152,7 @@ public class MultiplayerLobby : MonoBehaviour {
 				teamID = 2;
 			}
 		} else {
-			if(playersRed == playersBlue) {
+			if(playersRed <= playersBlue) {
 				colID = colorsTeam1[playersRed];
 				playersRed++;
 			} else {
@@ -154,7 +161,9 @@ public class MultiplayerLobby : MonoBehaviour {
 			}
 		}
 		
-		int pid = players.Count + 1;
+		int pid = 1;
+		while(players.Exists(p => p.playerId == pid))
+			pid++;
 		
 		players.Add(new PlayerInfo(pid, cid, teamID, colID, owner));
         if(owner.ToString() != "0") {
@@ -261,6 +270,14 @@ public class MultiplayerLobby : MonoBehaviour {
 		int amount = 0;
 		for(int i = 0; i < players.Count; i++) {
 			if(players[i].networkPlayer == np) {
+				int c = players[i].playerColor;
+				if(c < 4) {
+					colorsTeam1.Remove(c);
+					colorsTeam1.Insert(--playersRed, c);
+				} else {
+					colorsTeam2.Remove(c - 4);
+					colorsTeam2.Insert(--playersBlue, c - 4);
+				}
 				players.RemoveAt(i);
 				i--;
 				amount++;

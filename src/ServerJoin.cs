@@ -86,7 +86,11 @@ public class ServerJoin : MonoBehaviour {
 		}
 
 		// get selected server
-		HostData data = serverList.GetComponent<ToggleGroup>().ActiveToggles().First().GetComponent<ServerInfo>().hostData;
+		Toggle selected = serverList.GetComponent<ToggleGroup>().ActiveToggles().FirstOrDefault();
+		if (selected == null) {
+			return;
+		}
+		HostData data = selected.GetComponent<ServerInfo>().hostData;
 
 		// if the server is not a full
 		if (data.comment != "Full" && (data.playerLimit - data.connectedPlayers) > 0) {

@@ -3,10 +3,11 @@ using System.IO;
 
 public class Settings : MonoBehaviour
 {
-	private string path = @"C:\Users\jdoe\Settings.ini";
+	private string path;
 
 	void Start()
 	{
+		path = Application.dataPath + "/Settings.ini";
 		if(!File.Exists(path))
 		{
 			CreateFile();

@@ -79,16 +79,16 @@ public class Themes : MonoBehaviour
 
 		XmlNode theme = doc.SelectSingleNode("//*[@id='" + showTheme + "']");
 
-		backgroundColor = SetColor(backgroundColor, theme["Background"].InnerText);
-		bulletColor = SetColor(bulletColor, theme["Bullet"].InnerText);
-		teamColors[0] = SetColor(teamColors[0], theme["Team1"].InnerText);
-		teamNames[0] = SetString(teamNames[0], theme["Team1"].Attributes["name"].Value);
-		teamColors[1] = SetColor(teamColors[1], theme["Team2"].InnerText);
-		teamNames[1] = SetString(teamNames[1], theme["Team2"].Attributes["name"].Value);
+		backgroundColor = SetColor(backgroundColor, theme?["Background"]?.InnerText);
+		bulletColor = SetColor(bulletColor, theme?["Bullet"]?.InnerText);
+		teamColors[0] = SetColor(teamColors[0], theme?["Team1"]?.InnerText);
+		teamNames[0] = SetString(teamNames[0], theme?["Team1"]?.Attributes["name"]?.Value);
+		teamColors[1] = SetColor(teamColors[1], theme?["Team2"]?.InnerText);
+		teamNames[1] = SetString(teamNames[1], theme?["Team2"]?.Attributes["name"]?.Value);
 
 		for(int i = 0; i < playerColors.Length; i++)
 		{
-			playerColors[i] = SetColor(playerColors[i], theme["Player" + (i+1)].InnerText);
+			playerColors[i] = SetColor(playerColors[i], theme?["Player" + (i+1)]?.InnerText);
 		}
 	}
 

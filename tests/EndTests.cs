@@ -178,11 +178,14 @@ public class DisconnectTests : Play
 	[Fact]
 	public void ClientLeavingDropsItsPlayersAndTheLastOneGoesBackToTheLobby()
 	{
-		NetMatch(modeSteps: 0);
+		NetMatch(modeSteps: 1);
 		Run("machine B\nclick Logic BackToMenu true\nmachine A\nwait 0.1");
 		Assert.Equal("Lobby", Application.loadedLevelName);
 		Assert.Equal(1, Count("NoEnoughPlayersMessage(Clone)"));
 		Assert.Single(Get<GameInfo>("GameData").GetPlayerList());
 		Assert.Equal(1, Count("MenuPlayer(Clone)"));
+		Join("C");
+		Run("press Controls_0_Start\nwait 0.1");
+		Assert.Equal(new[] { 1, 2 }, Object.FindObjectsOfType<PlayerMenu>().Select(p => p.teamId).OrderBy(t => t));
 	}
 }

@@ -49,6 +49,8 @@ public class JoinTests : Play
 		ToMenu("B");
 		Run("click JoinGame JoinServer\nclick JoinGame QuickJoin\nwait 0.2");
 		Assert.Equal("menu", Application.loadedLevelName);
+		Assert.DoesNotContain("Exception", Said("click JoinGame RefreshHostList\nwait 0.1\nclick JoinGame JoinServer\nwait 0.2"));
+		Assert.Equal("menu", Application.loadedLevelName);
 		Join("B");
 		Assert.Equal("Lobby", Application.loadedLevelName);
 		Assert.True(Network.isClient);
@@ -134,20 +136,25 @@ public class LobbyTests : Play
 	}
 
 	[Fact]
-	public void ClientLeavingFreesItsSpotsInTheListingAndItsPlayers()
+	public void ClientLeavingFreesItsSpotsItsPlayersTheirIdsColoursAndTeamPlaces()
 	{
-		HostArena();
+		HostArena(modeSteps: 1);
 		Run("press Controls_0_Start\nwait 0.1");
 		Join("B");
+		Run("press Controls_0_Start\nwait 0.1");
+		Join("C");
 		Run("press Controls_0_Start\nwait 0.1\npress Controls_1_Start\nwait 0.1");
-		ToMenu("C");
+		ToMenu("D");
 		Run("click JoinGame RefreshHostList\nwait 0.1");
-		Assert.Equal("Arena - Deathmatch - Open spots: 1", Rows());
+		Assert.Equal("", Rows());
 		Run("machine B\nclick Lobby ExitServer\nwait 0.2");
 		Assert.Equal("menu", Application.loadedLevelName);
 		Run("machine A");
-		Assert.Equal(1, Count("MenuPlayer(Clone)"));
-		Run("machine C\nclick JoinGame RefreshHostList\nwait 0.1");
-		Assert.Equal("Arena - Deathmatch - Open spots: 3", Rows());
+		Assert.Equal(3, Count("MenuPlayer(Clone)"));
+		Join("D");
+		Run("press Controls_0_Start\nwait 0.1\nmachine A");
+		Assert.Equal(new[] { 1, 2, 1, 2 }, Teams());
+		Assert.Equal(new[] { 1, 2, 3, 4 }, Object.FindObjectsOfType<PlayerMenu>().Select(p => p.playerId).OrderBy(i => i));
+		Assert.Equal(4, Object.FindObjectsOfType<PlayerMenu>().Select(p => p.transform.Find("Body").GetComponent<SpriteRenderer>().color.ToString()).Distinct().Count());
 	}
 }

@@ -5,7 +5,7 @@ using Xunit;
 
 public class StartUpTests : Play
 {
-	const string settings = @"C:\Users\jdoe\Settings.ini";
+	static readonly string settings = Path.Combine(Application.dataPath, "Settings.ini");
 
 	[Fact]
 	public void SplashPicksResolutionWritesSettingsAndMusicPlaysAfterFiveSecondsAcrossScenes()
