@@ -100,6 +100,7 @@ public class PasswordTests : Play
 public class LobbyTests : Play
 {
 	static int[] Teams() => Object.FindObjectsOfType<PlayerMenu>().OrderBy(p => p.playerId).Select(p => p.teamId).ToArray();
+	static int DistinctColours() => Object.FindObjectsOfType<PlayerMenu>().Select(p => p.transform.Find("Body").GetComponent<SpriteRenderer>().color.ToString()).Distinct().Count();
 
 	[Fact]
 	public void PlayersFromServerAndClientAreColouredOnAlternateTeamsAndTheCountdownLoadsTheGameEverywhere()
@@ -132,7 +133,7 @@ public class LobbyTests : Play
 		Run("click LocalGame SetGameMode\nwait 0.2");
 		foreach (int c in new[] { 0, 1, 1, 2, 3, 4 }) Run($"press Controls_{c}_Start\nwait 0.1");
 		Assert.Equal(new[] { 0, 0, 0, 0 }, Teams());
-		Assert.Equal(4, Object.FindObjectsOfType<PlayerMenu>().Select(p => p.transform.Find("Body").GetComponent<SpriteRenderer>().color.ToString()).Distinct().Count());
+		Assert.Equal(4, DistinctColours());
 	}
 
 	[Fact]
@@ -155,6 +156,6 @@ public class LobbyTests : Play
 		Run("press Controls_0_Start\nwait 0.1\nmachine A");
 		Assert.Equal(new[] { 1, 2, 1, 2 }, Teams());
 		Assert.Equal(new[] { 1, 2, 3, 4 }, Object.FindObjectsOfType<PlayerMenu>().Select(p => p.playerId).OrderBy(i => i));
-		Assert.Equal(4, Object.FindObjectsOfType<PlayerMenu>().Select(p => p.transform.Find("Body").GetComponent<SpriteRenderer>().color.ToString()).Distinct().Count());
+		Assert.Equal(4, DistinctColours());
 	}
 }

@@ -294,10 +294,12 @@ namespace UnityEngine
 			if (others.Count == 0) return;
 			foreach (NetworkView v in Views(me))
 			{
-				if (!v.isMine || !v.gameObject.activeInHierarchy || Observers(v).Count == 0) continue;
+				if (!v.isMine || !v.gameObject.activeInHierarchy) continue;
+				List<(MonoBehaviour, MethodInfo)> observers = Observers(v);
+				if (observers.Count == 0) continue;
 				var values = new List<object>();
 				var info = new NetworkMessageInfo { sender = new NetworkPlayer(PlayerOf(me)), timestamp = time, networkView = v };
-				foreach (var (b, m) in Observers(v)) Machine.Invoke(m, b, new object[] { new BitStream(values, true), info });
+				foreach (var (b, m) in observers) Machine.Invoke(m, b, new object[] { new BitStream(values, true), info });
 				foreach (Machine o in others)
 					On(o, () =>
 					{
