@@ -55,48 +55,46 @@ public class Bullet : MonoBehaviour {
 		
 	}
 
-	void ReflectDirection(Vector2 CollisionNormal) {
+	void ReflectDirection(Vector2 collisionNormal) {
 		GetComponent<Rigidbody2D>().velocity = Vector2.zero;
-		direction = Vector3.Reflect(direction, CollisionNormal);
+		direction = Vector3.Reflect(direction, collisionNormal);
 		SetDirection(direction);
 		GetComponent<AudioSource>().Play();
 	}
-	void SetDirection(Vector3 i) {
-		
-		Vector2 val = MySuper.MySuperClass.ToVector2(i);
+	void SetDirection(Vector3 newDirection) {
 		
 		if(!GetComponent<Rigidbody2D>())
 			return;
 	
-		direction = val;
+		direction = MySuper.MySuperClass.ToVector2(newDirection);
 		direction.Normalize();
 		GetComponent<Rigidbody2D>().velocity = direction * bulletSpeed;
 	}
 	void OnCollisionEnter2D(Collision2D collision) {
-		Player col = collision.gameObject.GetComponent<Player>();
-		Bullet col2 = collision.gameObject.GetComponent<Bullet>();
+		Player hitPlayer = collision.gameObject.GetComponent<Player>();
+		Bullet hitBullet = collision.gameObject.GetComponent<Bullet>();
 		
-		if(col && GetComponent<NetworkView>().isMine) {
+		if(hitPlayer && GetComponent<NetworkView>().isMine) {
 			
-			if(col.respawned) {
+			if(hitPlayer.respawned) {
 				return;
 			}
 			
-			if(player.playerId == col.playerId) {
-				col.PlayerHit(true);
-				GameObject.Find("Messages").GetComponent<NetworkView>().RPC("CreateMessage", RPCMode.All, col.playerId, col.playerColor, col.playerId, col.playerColor);
+			if(player.playerId == hitPlayer.playerId) {
+				hitPlayer.PlayerHit(true);
+				GameObject.Find("Messages").GetComponent<NetworkView>().RPC("CreateMessage", RPCMode.All, hitPlayer.playerId, hitPlayer.playerColor, hitPlayer.playerId, hitPlayer.playerColor);
 			} else {
-				player.PlayerKill(col.teamId);
-				col.PlayerHit(false);
-				GameObject.Find("Messages").GetComponent<NetworkView>().RPC("CreateMessage", RPCMode.All, player.playerId, player.playerColor, col.playerId, col.playerColor);
+				player.PlayerKill(hitPlayer.teamId);
+				hitPlayer.PlayerHit(false);
+				GameObject.Find("Messages").GetComponent<NetworkView>().RPC("CreateMessage", RPCMode.All, player.playerId, player.playerColor, hitPlayer.playerId, hitPlayer.playerColor);
 			}
 			
 			DestroyBullet();
 			
-		} else if(col2 && GetComponent<NetworkView>().isMine) {
+		} else if(hitBullet && GetComponent<NetworkView>().isMine) {
 			
 			DestroyBullet();
-			col2.DestroyBullet();
+			hitBullet.DestroyBullet();
 			
 		} else {
 			GetComponent<AudioSource>().Play();

@@ -26,18 +26,18 @@ public class Flag : MonoBehaviour {
 		if(col.transform.parent == null || isPicked)
 			return;
 		
-		Player col2 = col.transform.parent.gameObject.GetComponent<Player>();
-		if(col2) {
-			if(col2.teamId == teamId) {
+		Player player = col.transform.parent.gameObject.GetComponent<Player>();
+		if(player) {
+			if(player.teamId == teamId) {
 				if(isDropped) {
 					GetComponent<NetworkView>().RPC("FlagReturned", RPCMode.All);
-				} else if(col2.IsHoldingFlag()) {
-					col2.FlagScore();
+				} else if(player.IsHoldingFlag()) {
+					player.FlagScore();
 				}
 			} else {
-				if(col2.IsAlive()) {
+				if(player.IsAlive()) {
 					GetComponent<NetworkView>().RPC("FlagPicked", RPCMode.All);
-					col2.CarryFlag(this);
+					player.CarryFlag(this);
 				}
 			}
 		}

@@ -14,17 +14,16 @@ namespace MySuper
 		}
 
 		/// <summary>
-		/// Fisher-Yates shuffle in place. The type parameter is named Spawnpoint but can be any
-		/// type.
+		/// Fisher-Yates shuffle in place.
 		/// </summary>
-		public static void Shuffle<Spawnpoint>(this IList<Spawnpoint> list) {  
+		public static void Shuffle<T>(this IList<T> list) {  
 			int n = list.Count;  
 			while (n > 1) {
 				// Range(0, n) returns 0..n-1 for ints, so k can be any index up to the current
 				// end.
 				int k = Random.Range(0, n) % n;
 				n--;
-				Spawnpoint value = list[k];
+				T value = list[k];
 
 				list[k] = list[n];  
 				list[n] = value;
