@@ -76,7 +76,7 @@ public class GameController : MonoBehaviour {
         StopCoroutine("RespawnBullet");
         GetComponent<NetworkView>().RPC("GameHasEnd",RPCMode.All,true);
         
-        Bullet[] bullets=FindObjectsOfType(typeof(Bullet)) as Bullet[];
+        Bullet[] bullets=FindObjectsOfType<Bullet>();
 
         for(int i=0;i<bullets.Length;i++){
             // Buffered RPCs of each bullet are cleared before it is destroyed, so they are not
@@ -108,7 +108,7 @@ public class GameController : MonoBehaviour {
         StopCoroutine("RespawnBullet");
         GetComponent<NetworkView>().RPC("GameHasEnd",RPCMode.All,true);
 
-        Bullet[] bullets=FindObjectsOfType(typeof(Bullet)) as Bullet[];
+        Bullet[] bullets=FindObjectsOfType<Bullet>();
         for(int i=0;i<bullets.Length;i++){
             Network.RemoveRPCs(bullets[i].GetComponent<NetworkView>().viewID);
             Network.Destroy(bullets[i].gameObject);

@@ -33,7 +33,7 @@ public class HudController : MonoBehaviour {
 
     [RPC]
     private void CreatePlayerIcon(int playerColor, int playerId, int teamId){
-        GameObject go=(GameObject)Instantiate(playerIcon_prefab);
+        GameObject go=Instantiate(playerIcon_prefab);
         RectTransform t=go.GetComponent<RectTransform>();
 
         PlayerIcon p=go.GetComponent<PlayerIcon>();
@@ -77,17 +77,17 @@ public class HudController : MonoBehaviour {
 
         if(gameMode=="Team Deathmatch" || gameMode=="Capture the flag"){
             for(int i=0;i<scoreTeam_prefab.Length;i++){
-                go=(GameObject)Instantiate(scoreTeam_prefab[i]);
+                go=Instantiate(scoreTeam_prefab[i]);
                 go.transform.Find("Image").GetComponent<Image>().color=GameObject.Find("Theme").GetComponent<Themes>().GetTeamColor(i+1);
                 scoreTeamsText[i]=go.GetComponent<Text>();
                 go.GetComponent<RectTransform>().SetParent(hud.transform,false);
             }
         }
-        go=(GameObject)Instantiate(timer_prefab);
+        go=Instantiate(timer_prefab);
         timerText=go.GetComponent<Text>();
         go.GetComponent<RectTransform>().SetParent(GameObject.Find("Hud").transform,false);
 
-        go=(GameObject)Instantiate(messages_prefab);
+        go=Instantiate(messages_prefab);
         go.name="Messages";
         killMessages=go.GetComponent<KillMessages>();
         go.GetComponent<RectTransform>().SetParent(GameObject.Find("Hud").transform,false);
@@ -197,13 +197,13 @@ public class HudController : MonoBehaviour {
 
     [RPC]
     private void GenerateScorelist(){
-        scorelist=(GameObject)Instantiate(scorelist_prefab);
+        scorelist=Instantiate(scorelist_prefab);
         scorelist.GetComponent<RectTransform>().SetParent(GameObject.Find("Hud").transform,false);
     }
 
     [RPC]
     public void GenerateScoreListItem(int playerColor, int i, int score, int kills, int deaths, int suicides){
-        GameObject go=(GameObject)Instantiate(scorelistplayer_prefab);
+        GameObject go=Instantiate(scorelistplayer_prefab);
         go.GetComponent<RectTransform>().SetParent(scorelist.transform,false);
 
         // The row shows i+1, so i is counted from zero.

@@ -119,7 +119,7 @@ public class Lobby : MonoBehaviour {
 	}
 	
 	void SpawnPlayer(int playerId, int teamId, int controllerId, int playerColor) {
-		GameObject go = Instantiate(player, level.spawnPoints[playerId].GetPosition(), player.transform.rotation) as GameObject;
+		GameObject go = Instantiate(player, level.spawnPoints[playerId].GetPosition(), player.transform.rotation);
 		
 		if(playerId == -1)
 			playerId = players.Count + 1;

@@ -88,8 +88,7 @@ public class PlayerAim : MonoBehaviour {
 		Physics2D.IgnoreCollision (body.GetComponent<Collider2D> (), b.GetComponent<Collider2D> ());
 		
 		// assign bullet properties
-		Vector2 dir = pointerDirection;
-		b.GetComponent<Bullet> ().Create (player, body, dir, body.position);
+		b.GetComponent<Bullet> ().Create (player, body, pointerDirection, body.position);
 
 		// play sound for other players
 		GetComponent<NetworkView>().RPC("BulletShot", RPCMode.All);

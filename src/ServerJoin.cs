@@ -53,7 +53,7 @@ public class ServerJoin : MonoBehaviour {
 				for (int i = 0; i < hostList.Length; i++) {
 					
 					// create server list element
-					GameObject serverInfo = Instantiate( serverListItem ) as GameObject;
+					GameObject serverInfo = Instantiate( serverListItem );
 					
 					// set the new object parent as the scroll view object
 					serverInfo.transform.SetParent( serverList.transform );

@@ -135,27 +135,27 @@ public class Themes : MonoBehaviour
 			writer.WriteAttributeString("id", "1");
 
 			writer.WriteStartElement("Background");
-			writer.WriteValue(colorToHex((Color32)backgroundColor));
+			writer.WriteValue(colorToHex(backgroundColor));
 			writer.WriteEndElement();
 
 			writer.WriteStartElement("Bullet");
-			writer.WriteValue(colorToHex((Color32)bulletColor));
+			writer.WriteValue(colorToHex(bulletColor));
 			writer.WriteEndElement();
 
 			writer.WriteStartElement("Team1");
 			writer.WriteAttributeString("name", teamNames[0]);
-			writer.WriteValue(colorToHex((Color32)teamColors[0]));
+			writer.WriteValue(colorToHex(teamColors[0]));
 			writer.WriteEndElement();
 
 			writer.WriteStartElement("Team2");
 			writer.WriteAttributeString("name", teamNames[1]);
-			writer.WriteValue(colorToHex((Color32)teamColors[1]));
+			writer.WriteValue(colorToHex(teamColors[1]));
 			writer.WriteEndElement();
 
 			for(int i = 0; i < playerColors.Length; i++)
 			{
 				writer.WriteStartElement("Player" + (i+1));
-				writer.WriteValue(colorToHex((Color32)playerColors[i]));
+				writer.WriteValue(colorToHex(playerColors[i]));
 				writer.WriteEndElement();
 			}
 
@@ -200,8 +200,7 @@ public class Themes : MonoBehaviour
 
 	public static string colorToHex(Color32 color)
 	{
-    string hex = "#" + color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
-    return hex;
+    return "#" + color.r.ToString("X2") + color.g.ToString("X2") + color.b.ToString("X2");
 	}
 
 	public static Color hexToColor(string hex)
