@@ -28,8 +28,8 @@ public class GameController : MonoBehaviour {
     private int playersAlive;
 
     void Start(){
-        teamColor[0]=new Color(1.0f,0.32941177f,0.17254902f);
-        teamColor[1]=new Color(0.18039216f,0.6117647f,1.0f);
+        teamColor[0]=new Color(255f/255f,84f/255f,44f/255f);
+        teamColor[1]=new Color(46f/255f,156f/255f,255f/255f);
     }
 
     [RPC]
@@ -58,8 +58,7 @@ public class GameController : MonoBehaviour {
                 GetComponent<NetworkView>().RPC("SetRound",RPCMode.All,round);
                 break;
         }
-        // Every player starts with 3 bullets no matter what maxBullets and numberBullets hold.
-        GetComponent<NetworkView>().RPC("SetPlayersBullet",RPCMode.All,3);
+        GetComponent<NetworkView>().RPC("SetPlayersBullet",RPCMode.All,numberBullets);
         StartCoroutine("RespawnBullet");
     }
 

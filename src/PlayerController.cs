@@ -76,7 +76,7 @@ public class PlayerController : MonoBehaviour
 		foreach(Player p in players)
 		{
 			p.gameObject.GetComponent<NetworkView>().RPC("StartRespawn", RPCMode.All);
-			p.gameObject.GetComponent<NetworkView>().RPC("SetBullets", RPCMode.All, 3);
+			p.gameObject.GetComponent<NetworkView>().RPC("SetBullets", RPCMode.All, gameController.numberBullets);
 			p.UpdatePlayerIcon();
 		}
 	}
