@@ -1,5 +1,5 @@
 // The game's scenes and prefabs, built in code with just the objects and components that the scripts look
-// up or that a job shows (the Unity scenes themselves are not part of the scripts). There is no art.
+// up or that a run shows (the Unity scenes themselves are not part of the scripts). There is no art.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
